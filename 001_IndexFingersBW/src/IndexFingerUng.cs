@@ -9,6 +9,7 @@ using StressLevelZero;
 using StressLevelZero.Props.Weapons;
 using StressLevelZero.Interaction;
 
+[assembly: MelonInfo(typeof(IndexFingersBW.IndexFingersBW), IndexFingersBW.BuildInfo.Name, IndexFingersBW.BuildInfo.Version, IndexFingersBW.BuildInfo.Author, IndexFingersBW.BuildInfo.DownloadLink)]
 namespace IndexFingersBW;
 
 public class IndexFingersBW : MelonMod 
@@ -164,11 +165,11 @@ public class IndexFingersBW : MelonMod
         MelonPreferences.CreateEntry(BuildInfo.Name, "DefaultCurl", 0.1f);
 
         MenuCategory categoring = MenuManager.CreateCategory("IndexFingers", UnityEngine.Color.white);
-        categoring.CreateBoolElement("Middle Finger Toggling", UnityEngine.Color.white, MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MidToggle"), b => middleEnabled = b);
-        categoring.CreateBoolElement("Moving Finger Offset", UnityEngine.Color.white, MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MovingOffset"), b => movingFingersEnabled = b);
-        categoring.CreateBoolElement("Grabbed Finger Offset", UnityEngine.Color.white, MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "GrabbedOffset"), b => closedHandFingerEnabled = b);
+        categoring.CreateBoolElement("Middle Finger Toggling", UnityEngine.Color.white, middleEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MidToggle"), b => middleEnabled = b);
+        categoring.CreateBoolElement("Moving Finger Offset", UnityEngine.Color.white, movingFingersEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MovingOffset"), b => movingFingersEnabled = b);
+        categoring.CreateBoolElement("Grabbed Finger Offset", UnityEngine.Color.white, closedHandFingerEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "GrabbedOffset"), b => closedHandFingerEnabled = b);
         // The minimum curl steps by 0.01 within 0 to 1. At 1 every finger is pinned fully closed.
-        categoring.CreateFloatElement("Default Curl Amount", UnityEngine.Color.white, MelonPreferences.GetEntryValue<float>(BuildInfo.Name, "DefaultCurl"), f => defaultMinimum = f, 0.01f, 0f, 1f);
+        categoring.CreateFloatElement("Default Curl Amount", UnityEngine.Color.white, defaultMinimum = MelonPreferences.GetEntryValue<float>(BuildInfo.Name, "DefaultCurl"), f => defaultMinimum = f, 0.01f, 0f, 1f);
     }
 
     public override void OnApplicationQuit()

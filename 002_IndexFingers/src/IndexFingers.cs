@@ -9,6 +9,7 @@ using BoneLib.BoneMenu;
 using BoneLib.BoneMenu.Elements;
 using Object = UnityEngine.Object;
 
+[assembly: MelonInfo(typeof(IndexFingers.IndexFingers), IndexFingers.BuildInfo.Name, IndexFingers.BuildInfo.Version, IndexFingers.BuildInfo.Author, IndexFingers.BuildInfo.DownloadLink)]
 namespace IndexFingers
 {
     public class IndexFingers : MelonMod
@@ -25,11 +26,11 @@ namespace IndexFingers
             MelonPreferences.CreateEntry("IndexFingers", "GrabbedOffset", true);
             MelonPreferences.CreateEntry("IndexFingers", "DefaultCurl", 0.1f);
             MenuCategory category = MenuManager.CreateCategory(nameof(IndexFingers), Color.white);
-            category.CreateBoolElement("Middle Finger Toggling", Color.white, MelonPreferences.GetEntryValue<bool>("IndexFingers", "MidToggle"), (b) => middleEnabled = b);
-            category.CreateBoolElement("Moving Finger Offset", Color.white, MelonPreferences.GetEntryValue<bool>("IndexFingers", "MovingOffset"), (b) => movingFingersEnabled = b);
-            category.CreateBoolElement("Grabbed Finger Offset", Color.white, MelonPreferences.GetEntryValue<bool>("IndexFingers", "GrabbedOffset"), (b) => closedHandFingerEnabled = b);
+            category.CreateBoolElement("Middle Finger Toggling", Color.white, middleEnabled = MelonPreferences.GetEntryValue<bool>("IndexFingers", "MidToggle"), (b) => middleEnabled = b);
+            category.CreateBoolElement("Moving Finger Offset", Color.white, movingFingersEnabled = MelonPreferences.GetEntryValue<bool>("IndexFingers", "MovingOffset"), (b) => movingFingersEnabled = b);
+            category.CreateBoolElement("Grabbed Finger Offset", Color.white, closedHandFingerEnabled = MelonPreferences.GetEntryValue<bool>("IndexFingers", "GrabbedOffset"), (b) => closedHandFingerEnabled = b);
             // Step 0.01 within the range 0 to 1, which is also the floor applied to every finger.
-            category.CreateFloatElement("Default Curl Amount", Color.white, MelonPreferences.GetEntryValue<float>("IndexFingers", "DefaultCurl"), 0.01f, 0f, 1f, (f) => defaultMinimum = f);
+            category.CreateFloatElement("Default Curl Amount", Color.white, defaultMinimum = MelonPreferences.GetEntryValue<float>("IndexFingers", "DefaultCurl"), 0.01f, 0f, 1f, (f) => defaultMinimum = f);
         }
         /// <summary>
         /// Menu changes are written to preferences only here, on exit.
