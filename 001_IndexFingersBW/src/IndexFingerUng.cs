@@ -182,7 +182,7 @@ public class IndexFingersBW : MelonMod
     }
 }
 
-public static class StupidExtensionsForVeryBreifSimplificationKinda
+public static class HandednessExtensions
 {
 	/// <summary>
 	/// Any handedness other than LEFT maps to y.

@@ -156,7 +156,7 @@ namespace IndexFingers
     /// <summary>
     /// x holds the left hand and y holds the right. Any value other than LEFT is treated as right.
     /// </summary>
-    public static class StupidExtensionsForVeryBreifSimplificationKinda
+    public static class HandednessExtensions
     {
         public static float FromHandedness(this Vector2 vector, Handedness handedness)
         {
