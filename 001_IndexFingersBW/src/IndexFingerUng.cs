@@ -164,12 +164,12 @@ public class IndexFingersBW : MelonMod
         MelonPreferences.CreateEntry(BuildInfo.Name, "GrabbedOffset", true);
         MelonPreferences.CreateEntry(BuildInfo.Name, "DefaultCurl", 0.1f);
 
-        MenuCategory categoring = MenuManager.CreateCategory("IndexFingers", UnityEngine.Color.white);
-        categoring.CreateBoolElement("Middle Finger Toggling", UnityEngine.Color.white, middleEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MidToggle"), b => middleEnabled = b);
-        categoring.CreateBoolElement("Moving Finger Offset", UnityEngine.Color.white, movingFingersEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MovingOffset"), b => movingFingersEnabled = b);
-        categoring.CreateBoolElement("Grabbed Finger Offset", UnityEngine.Color.white, closedHandFingerEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "GrabbedOffset"), b => closedHandFingerEnabled = b);
+        MenuCategory category = MenuManager.CreateCategory("IndexFingers", UnityEngine.Color.white);
+        category.CreateBoolElement("Middle Finger Toggling", UnityEngine.Color.white, middleEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MidToggle"), b => middleEnabled = b);
+        category.CreateBoolElement("Moving Finger Offset", UnityEngine.Color.white, movingFingersEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "MovingOffset"), b => movingFingersEnabled = b);
+        category.CreateBoolElement("Grabbed Finger Offset", UnityEngine.Color.white, closedHandFingerEnabled = MelonPreferences.GetEntryValue<bool>(BuildInfo.Name, "GrabbedOffset"), b => closedHandFingerEnabled = b);
         // The minimum curl steps by 0.01 within 0 to 1. At 1 every finger is pinned fully closed.
-        categoring.CreateFloatElement("Default Curl Amount", UnityEngine.Color.white, defaultMinimum = MelonPreferences.GetEntryValue<float>(BuildInfo.Name, "DefaultCurl"), f => defaultMinimum = f, 0.01f, 0f, 1f);
+        category.CreateFloatElement("Default Curl Amount", UnityEngine.Color.white, defaultMinimum = MelonPreferences.GetEntryValue<float>(BuildInfo.Name, "DefaultCurl"), f => defaultMinimum = f, 0.01f, 0f, 1f);
     }
 
     public override void OnApplicationQuit()

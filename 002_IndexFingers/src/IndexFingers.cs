@@ -93,8 +93,8 @@ namespace IndexFingers
                 previousValues.SetFromHandedness(handedness, __instance._processedMiddle); // do before value assignment
 
                 #region Value Assignment
-                float ringsMax = ControllerPatch.ringsMax.FromHandedness(handedness);
-                float pinkysMax = ControllerPatch.pinkysMax.FromHandedness(handedness);
+                float ringMax = ringsMax.FromHandedness(handedness);
+                float pinkyMax = pinkysMax.FromHandedness(handedness);
                 // While the middle finger is toggled and the feature is enabled, the middle curl
                 // is capped at the minimum, which keeps that finger extended. Otherwise the cap is
                 // 1.
@@ -103,10 +103,10 @@ namespace IndexFingers
                 // the same before clamping.
                 __instance._processedMiddle = IndexFingers.movingFingersEnabled ? Mathf.Clamp(Mathf.Sqrt(__instance._processedMiddle), IndexFingers.defaultMinimum, middleMax) : Mathf.Clamp(__instance._processedMiddle, IndexFingers.defaultMinimum, middleMax);
                 __instance._processedIndex = Mathf.Clamp(__instance._processedIndex, IndexFingers.defaultMinimum, 1);
-                __instance._processedRing = Mathf.Clamp(__instance._processedRing, IndexFingers.defaultMinimum, ringsMax);
+                __instance._processedRing = Mathf.Clamp(__instance._processedRing, IndexFingers.defaultMinimum, ringMax);
                 // Squaring lowers partial curls, so 0.5 becomes 0.25, and the pinky lags behind
                 // the other fingers.
-                __instance._processedPinky = IndexFingers.movingFingersEnabled ? Mathf.Clamp(Mathf.Pow(__instance._processedPinky, 2), IndexFingers.defaultMinimum, pinkysMax) : Mathf.Clamp(__instance._processedPinky, IndexFingers.defaultMinimum, pinkysMax);
+                __instance._processedPinky = IndexFingers.movingFingersEnabled ? Mathf.Clamp(Mathf.Pow(__instance._processedPinky, 2), IndexFingers.defaultMinimum, pinkyMax) : Mathf.Clamp(__instance._processedPinky, IndexFingers.defaultMinimum, pinkyMax);
                 #endregion
             }
 
