@@ -1,4 +1,4 @@
-// Small working replacement for BoneLib, the mod library of 002_IndexFingers: the player's hands and a
+// Small working replacement for BoneLib, the mod library of IndexFingers: the player's hands and a
 // BoneMenu that keeps its categories and elements. Its menu works as the ModThatIsNotMod replacement's does,
 // so its category builds on that one and only takes the float element's arguments in BoneLib's order.
 using SLZ.Interaction;

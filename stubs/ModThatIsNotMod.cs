@@ -1,4 +1,4 @@
-// Small working replacement for ModThatIsNotMod, the mod library of 001_IndexFingersBW: the player's hands
+// Small working replacement for ModThatIsNotMod, the mod library of IndexFingersBW: the player's hands
 // and a BoneMenu that keeps its categories and elements, so that they can be shown and used.
 using StressLevelZero.Interaction;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Stand-in for the game of 002_IndexFingers (its assemblies SLZ.*): the fields and the frame method that the
+// Stand-in for the game of IndexFingers (its assemblies SLZ.*): the fields and the frame method that the
 // part's patch reads and hooks. Whoever runs the frames fills the fields and calls OnUpdate.
 using System.Runtime.CompilerServices;
 using UnityEngine;

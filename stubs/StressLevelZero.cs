@@ -1,4 +1,4 @@
-// Stand-in for the game of 001_IndexFingersBW (its assemblies StressLevelZero.*): the fields and the frame
+// Stand-in for the game of IndexFingersBW (its assemblies StressLevelZero.*): the fields and the frame
 // method that the part's patch reads and hooks. Whoever runs the frames fills the fields and calls OnUpdate.
 using System.Runtime.CompilerServices;
 using UnityEngine;
